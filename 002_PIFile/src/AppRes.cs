@@ -1,0 +1,40 @@
+using System;
+using System.Reflection;
+using System.Resources;
+using System.Runtime.InteropServices;
+
+internal class AppRes : IDisposable
+{
+	private ResourceManager ResMgr;
+
+	public AppRes()
+	{
+		Assembly executingAssembly = Assembly.GetExecutingAssembly();
+		ResMgr = new ResourceManager("PIFile.MsgStrings", executingAssembly);
+	}
+
+	private void ReleaseResources()
+	{
+	}
+
+	public string GetString(string Name)
+	{
+		// Returns null for an unknown key, but throws when no resource set named PIFile.MsgStrings
+		// is embedded.
+		return ResMgr.GetString(Name);
+	}
+
+	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+	{
+		if (disposing)
+		{
+			ReleaseResources();
+		}
+	}
+
+	public void Dispose()
+	{
+		Dispose(true);
+		GC.SuppressFinalize(this);
+	}
+}
