@@ -81,14 +81,18 @@ namespace PIFile.Tests
 		}
 
 		/// <summary>
-		/// Clicks the button of Dlg that gives Result, once the current event is done.
+		/// Clicks the button of the dialog Dlg that gives Result, once the current event is done;
+		/// a message box, whose buttons set its result, gets the result itself.
 		/// </summary>
 		public static bool Click(Form Dlg, DialogResult Result)
 		{
+			if (!Dlg.Modal)
+				return false;
 			Button Found = FindButton(Dlg, Result);
 			if (Found == null)
-				return false;
-			Dlg.BeginInvoke((MethodInvoker)Found.PerformClick);
+				Dlg.DialogResult = Result;
+			else
+				Dlg.BeginInvoke((MethodInvoker)Found.PerformClick);
 			return true;
 		}
 
@@ -127,35 +131,55 @@ namespace PIFile.Tests
 			Queue<Func<Form, bool>> Left = new Queue<Func<Form, bool>>(Steps);
 			Exception Error = null;
 			DateTime Deadline = DateTime.Now.AddSeconds(30);
-			using (Timer T = new Timer())
+			bool bDone = false;
+			System.Threading.Thread Driver = new System.Threading.Thread(delegate()
 			{
-				T.Interval = 100;
-				T.Tick += delegate
+				while (!bDone)
 				{
+					System.Threading.Thread.Sleep(100);
 					FormCollection Open = Application.OpenForms;
 					if (Left.Count == 0 || Open.Count == 0)
-						return;
+						continue;
+					Form Top = Open[Open.Count - 1];
 					try
 					{
-						if (DateTime.Now > Deadline)
-							throw new TimeoutException("Waiting for a step; top form: " + Open[Open.Count - 1].Text);
-						Form Top = Open[Open.Count - 1];
-						if (Top.Visible && Left.Peek()(Top))
+						Top.Invoke((MethodInvoker)delegate
 						{
-							Left.Dequeue();
-							Deadline = DateTime.Now.AddSeconds(30);
-						}
+							try
+							{
+								if (DateTime.Now > Deadline)
+									throw new TimeoutException("Waiting for a step; top form: " + Top.Text);
+								if (Top.Visible && Left.Count > 0 && Left.Peek()(Top))
+								{
+									Left.Dequeue();
+									Deadline = DateTime.Now.AddSeconds(30);
+								}
+							}
+							catch (Exception ex)
+							{
+								Error = ex;
+								Left.Clear();
+								for (int i = Open.Count - 1; i >= 0; i--)
+									Open[i].Close();
+							}
+						});
 					}
-					catch (Exception ex)
+					catch (Exception)
 					{
-						Error = ex;
-						Left.Clear();
-						for (int i = Open.Count - 1; i >= 0; i--)
-							Open[i].Close();
+						// The form closed meanwhile.
 					}
-				};
-				T.Start();
+				}
+			});
+			Driver.IsBackground = true;
+			Driver.Start();
+			try
+			{
 				Start();
+			}
+			finally
+			{
+				bDone = true;
+				Driver.Join();
 			}
 			if (Error != null)
 				throw new Exception("A step failed", Error);
