@@ -149,9 +149,9 @@ namespace PIFile
 			this.mLockTime = Convert.ToInt32(LreKey2.GetValue("LockTime", 60000));
 			// A missing XmlEncode value converts to 0.
 			this.mXmlEncoding = Convert.ToInt16(LreKey2.GetValue("XmlEncode"));
-			// The default file name is appended straight onto the sync folder, so with no sync
-			// folder it becomes a bare relative name.
-			this.mDataFilename = Convert.ToString(LreKey2.GetValue("DataFile", Configs.GetSyncDir() + "PIData4.pnd"));
+			// The default file goes inside the sync folder; with no sync folder it is a bare
+			// relative name.
+			this.mDataFilename = Convert.ToString(LreKey2.GetValue("DataFile", System.IO.Path.Combine(Configs.GetSyncDir() ?? String.Empty, "PIData4.pnd")));
 			// Window bounds keep their current values when the registry has none.
 			WinBound.X = Convert.ToInt32(LreKey2.GetValue("WinX", WinBound.X));
 			WinBound.Y = Convert.ToInt32(LreKey2.GetValue("WinY", WinBound.Y));

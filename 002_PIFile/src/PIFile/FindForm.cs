@@ -244,7 +244,7 @@ namespace PIFile
                 return true;
 
             if (NoteFind.Checked)
-                if (Store.DecryptString(AItem.InfoNote, DataItem.InfoLen).IndexOf(FindBox.Text, dWhat) != -1)
+                if (Store.DecryptString(AItem.InfoNote, DataItem.NoteLen).IndexOf(FindBox.Text, dWhat) != -1)
                     return true;
 
             return false;

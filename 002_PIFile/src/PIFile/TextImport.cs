@@ -37,7 +37,7 @@ namespace PIFile
 		public TextImport(int iMaxIconIndex)
 		{
 			iMaxIcon = iMaxIconIndex;
-			iMaxType = DataStore.NumTypes;
+			iMaxType = DataStore.NumTypes - 1;
 		}
 
 		/// <summary>
