@@ -32,6 +32,35 @@ namespace PIFile.Tests
 		}
 	}
 
+	public class FieldNameFormTests
+	{
+		[Fact]
+		public void EditedNamesAreKeptAndDefaultsAreNull()
+		{
+			DataStore Store = Ui.NewStore("unused", "pw");
+			FieldNameForm Names = new FieldNameForm();
+			Names.FieldDescs = Store.GetFieldDescriptions();
+			Names.FieldDescs["1"] = new System.Collections.Generic.List<string>(new string[] { "a", "b", "c", "d", "e", "f", "g" });
+			Ui.Drive(delegate { Names.ShowDialog(); },
+				F =>
+				{
+					Assert.Equal("Name", Ui.Find<TextBox>(F, "NameBox1").Text);
+					Ui.Find<TextBox>(F, "NameBox1").Text = "Holder";
+					Ui.Find<ListBox>(F, "TypeBox").SelectedIndex = 1;
+					Assert.Equal("a", Ui.Find<TextBox>(F, "NameBox1").Text);
+					F.BeginInvoke((MethodInvoker)Ui.Find<Button>(F, "DefaultBtn").PerformClick);
+					return true;
+				},
+				F =>
+				{
+					Assert.Equal("Card Number", Ui.Find<TextBox>(F, "NameBox1").Text);
+					return Ui.Click(F, DialogResult.OK);
+				});
+			Assert.Equal("Holder", ((System.Collections.Generic.List<string>)Names.FieldDescs["0"])[0]);
+			Assert.Null(Names.FieldDescs["1"]);
+		}
+	}
+
 	public class TextImportTests
 	{
 		[Fact]
@@ -53,6 +82,33 @@ namespace PIFile.Tests
 			Assert.Equal(0, ((DataItem)Items.Current.Tag).Type);
 		}
 
+		[Fact]
+		public void ExportedXmlImportsBackDecrypted()
+		{
+			string File = Ui.TempFile(".xml");
+			DataStore Store = Ui.NewStore("unused", "pw");
+			UltraTree Tree = new UltraTree();
+			UltraTreeNode Cat = Tree.Nodes.Add("", "Logins & <Sites>");
+			Cat.Override.NodeAppearance.Image = 5;
+			Ui.AddItem(Store, Cat, "Mail", "me@example.org", "A note & more");
+			Assert.True(new TextExport().ToXml(new Configs(), File, Tree.Nodes, Store));
+
+			DataStore Other = Ui.NewStore("unused", "other");
+			UltraTree Imported = new UltraTree();
+			Assert.True(new TextImport(7).ImportData(File, Other, Imported.Nodes));
+			NodeEnumerator Cats = Imported.Nodes.GetEnumerator();
+			Cats.MoveNext();
+			Assert.Equal("Logins & <Sites>", Cats.Current.Text);
+			Assert.Equal(5, Convert.ToInt32(Cats.Current.Override.NodeAppearance.Image));
+			NodeEnumerator Items = Cats.Current.Nodes.GetEnumerator();
+			Items.MoveNext();
+			DataItem DI = (DataItem)Items.Current.Tag;
+			Assert.Equal("Mail", Items.Current.Text);
+			Assert.Equal("me@example.org", Other.DecryptString(DI.Info1, DataItem.InfoLen));
+			Assert.Equal("A note & more", Other.DecryptString(DI.InfoNote, DataItem.NoteLen));
+			Assert.Equal(1, DI.Type);
+		}
+
 		private static string Item(string Type)
 		{
 			return "<Item Icon=\"1\" Type=\"" + Type + "\"><Description>D</Description><Info1/><Info2/><Info3/>"
@@ -62,6 +118,32 @@ namespace PIFile.Tests
 
 	public class ConfigsTests
 	{
+		[Fact]
+		public void OptionsChosenInTheDialogAreSavedAndLoaded()
+		{
+			Configs Conf = new Configs();
+			Conf.Load();
+			OptionForm Options = new OptionForm(Conf);
+			Ui.Drive(delegate { Options.ShowDialog(); },
+				F =>
+				{
+					Ui.Find<CheckBox>(F, "HidePwd").Checked = false;
+					Ui.Find<CheckBox>(F, "TimedLock").Checked = false;
+					Ui.Find<ComboBox>(F, "LockTime").SelectedIndex = 3;
+					Ui.Find<ComboBox>(F, "XmlEncode").SelectedIndex = 2;
+					return Ui.Click(F, DialogResult.OK);
+				});
+			Conf.Save();
+
+			Configs Loaded = new Configs();
+			Loaded.Load();
+			Assert.False(Loaded.HidePassword);
+			Assert.False(Loaded.TimedLock);
+			Assert.Equal(300000, Loaded.LockTime);
+			Assert.Equal(2, Loaded.XmlEncoding);
+		}
+
+
 		[Fact]
 		public void DefaultDataFileGoesInsideTheSyncFolder()
 		{

@@ -192,7 +192,7 @@ namespace PIFile
 			// MainMenu
 			// 
 			ToolStripMenuItem FileMenu = new ToolStripMenuItem("&File");
-			FileMenu.DropDownItems.Add(NewMenuItem("NewItem", "&New...", Keys.None, new EventHandler(this.NewItem_Click)));
+			FileMenu.DropDownItems.Add(NewMenuItem("NewFileItem", "&New...", Keys.None, new EventHandler(this.NewFileItem_Click)));
 			FileMenu.DropDownItems.Add(NewMenuItem("OpenItem", "&Open...", Keys.Control | Keys.O, new EventHandler(this.OpenItem_Click)));
 			this.SaveItem = NewMenuItem("SaveItem", "&Save", Keys.Control | Keys.S, new EventHandler(this.SaveItem_Click));
 			this.ImportItem = NewMenuItem("ImportItem", "&Import from XML...", Keys.None, new EventHandler(this.ImportItem_Click));
@@ -605,7 +605,7 @@ namespace PIFile
 			Conf.Save();
 		}
 
-		private void NewItem_Click(object sender, System.EventArgs e)
+		private void NewFileItem_Click(object sender, System.EventArgs e)
 		{
 			SaveFileDialog Dlg = new SaveFileDialog();
 			Dlg.Filter = "PIFile data (*.pnd)|*.pnd";
