@@ -56,9 +56,12 @@ namespace ixleNor
 			Array.Clear(PwdBytes, 0, PwdBytes.Length);
 		}
 
+		/// <summary>
+		/// Returns a copy, since Uninitialize zeroes the hash held here.
+		/// </summary>
 		public byte[] GetPasswordHash()
 		{
-			return PwdHash;
+			return (byte[])PwdHash.Clone();
 		}
 
 		public void InitializeEncryption()
