@@ -479,10 +479,9 @@ namespace PIFile
 				DataItem DI = (DataItem)Node.Tag;
 				ItemPanel.Visible = (DI != null);
 				IconBox.Value = Convert.ToInt32(Node.Override.NodeAppearance.Image);
-				DescBox.Text = Node.Text;
+				DescBox.Text = (DI == null) ? Node.Text : Store.DecryptString(DI.Description, DataItem.DescLen);
 				if (DI != null)
 				{
-					DescBox.Text = Store.DecryptString(DI.Description, DataItem.DescLen);
 					TypeBox.SelectedIndex = DI.Type;
 					SetLabels(DI.Type);
 					byte[][] Infos = new byte[][] { DI.Info1, DI.Info2, DI.Info3, DI.Info4, DI.Info5, DI.Info6, DI.Info7 };
@@ -605,26 +604,30 @@ namespace PIFile
 			Conf.Save();
 		}
 
-		private void NewFileItem_Click(object sender, System.EventArgs e)
+		/// <summary>
+		/// Lets the user choose a data file with Dlg; a chosen one closes the open file and becomes
+		/// Conf.DataFilename.
+		/// </summary>
+		private bool ChooseDataFile(FileDialog Dlg)
 		{
-			SaveFileDialog Dlg = new SaveFileDialog();
 			Dlg.Filter = "PIFile data (*.pnd)|*.pnd";
 			if (Dlg.ShowDialog(this) != DialogResult.OK)
-				return;
+				return false;
 			CloseFile();
 			Conf.DataFilename = Dlg.FileName;
-			CreateFile();
+			return true;
+		}
+
+		private void NewFileItem_Click(object sender, System.EventArgs e)
+		{
+			if (ChooseDataFile(new SaveFileDialog()))
+				CreateFile();
 		}
 
 		private void OpenItem_Click(object sender, System.EventArgs e)
 		{
-			OpenFileDialog Dlg = new OpenFileDialog();
-			Dlg.Filter = "PIFile data (*.pnd)|*.pnd";
-			if (Dlg.ShowDialog(this) != DialogResult.OK)
-				return;
-			CloseFile();
-			Conf.DataFilename = Dlg.FileName;
-			OpenFile();
+			if (ChooseDataFile(new OpenFileDialog()))
+				OpenFile();
 		}
 
 		private void SaveItem_Click(object sender, System.EventArgs e)
