@@ -109,6 +109,26 @@ namespace PIFile.Tests
 			Assert.Equal(1, DI.Type);
 		}
 
+		[Fact]
+		public void FilesThatCannotBeWrittenOrReadAreReportedAndReturnFalse()
+		{
+			string Bad = Ui.TempFile(".xml");
+			DataStore Store = Ui.NewStore("unused", "pw");
+			UltraTree Tree = new UltraTree();
+			bool[] Results = new bool[3];
+			Func<Form, bool> Ok = F => Ui.Click(F, DialogResult.OK);
+			Ui.Drive(delegate
+				{
+					Results[0] = new TextExport().ToXml(new Configs(), Path.Combine(Ui.TempFile(""), "x.xml"), Tree.Nodes, Store);
+					System.IO.File.WriteAllText(Bad, "<PIFileItems Version=\"3.5\"/>");
+					Results[1] = new TextImport(7).ImportData(Bad, Store, Tree.Nodes);
+					System.IO.File.WriteAllText(Bad, "<PIFileItems Version=\"350\"><Category Name=\"C\" Icon=\"1\">"
+						+ Item("40000") + "</Category></PIFileItems>");
+					Results[2] = new TextImport(7).ImportData(Bad, Store, Tree.Nodes);
+				}, Ok, Ok, Ok);
+			Assert.Equal(new bool[3], Results);
+		}
+
 		private static string Item(string Type)
 		{
 			return "<Item Icon=\"1\" Type=\"" + Type + "\"><Description>D</Description><Info1/><Info2/><Info3/>"

@@ -123,6 +123,7 @@ namespace PIFile
 				b.AppendFormat("\\Partners\\{0}\\Services\\Synchronization", LsName);
 				key = Registry.CurrentUser.CreateSubKey(b.ToString());
 				result = Convert.ToString(key.GetValue("Briefcase Path"));
+				key.Close();
 				// The briefcase path is appended to the Personal folder without a separator, so
 				// the stored value is expected to begin with one.
 				result = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + result;
@@ -157,6 +158,7 @@ namespace PIFile
 			WinBound.Y = Convert.ToInt32(LreKey2.GetValue("WinY", WinBound.Y));
 			WinBound.Width = Convert.ToInt32(LreKey2.GetValue("WinWidth", WinBound.Width));
 			WinBound.Height = Convert.ToInt32(LreKey2.GetValue("WinHeight", WinBound.Height));
+			LreKey2.Close();
 		}
 
 		public void Save()
@@ -199,7 +201,7 @@ namespace PIFile
 			LreKey2.SetValue("WinY", WinBound.Y);
 			LreKey2.SetValue("WinWidth", WinBound.Width);
 			LreKey2.SetValue("WinHeight", WinBound.Height);
-
+			LreKey2.Close();
 		}
 	}
 }

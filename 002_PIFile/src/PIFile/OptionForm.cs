@@ -286,8 +286,10 @@ namespace PIFile
 		private void OKBtn_Click(object sender, System.EventArgs e)
 		{
 			// Items are whole minutes, stored as milliseconds: "10" becomes 10 * 60 * 1000 =
-			// 600000. The time is saved even when timed locking is off.
-			Conf.LockTime = Convert.ToInt32(LockTime.SelectedItem) * 60 * 1000;
+			// 600000. The time is saved even when timed locking is off; with no item chosen the
+			// stored time stays.
+			if (LockTime.SelectedItem != null)
+				Conf.LockTime = Convert.ToInt32(LockTime.SelectedItem) * 60 * 1000;
 			Conf.XmlEncoding = Convert.ToInt16(XmlEncode.SelectedIndex);
 			Conf.HidePassword = HidePwd.Checked;
 			Conf.TimedLock = TimedLock.Checked;

@@ -49,8 +49,9 @@ namespace PIFile
 		{
 			//erase impl
 			byte[] ToClean = SrcPwd;
-			// clean
-			Array.Clear(ToClean, 0, ToClean.Length);
+			// clean; a check built with no stored hash has nothing to erase
+			if (ToClean != null)
+				Array.Clear(ToClean, 0, ToClean.Length);
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)] public bool CheckPassword(String Pwd)

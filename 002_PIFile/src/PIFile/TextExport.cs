@@ -47,11 +47,20 @@ namespace PIFile
 					MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 				return false;
 			}
+			catch (ArgumentException ex) 
+			{
+				// A name the platform doesn't know is reported the same way.
+				MessageBox.Show(ex.Message, Application.SafeTopLevelCaptionFormat,
+					MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+				return false;
+			}
 			
-			XmlTextWriter xWrite = new XmlTextWriter(Filename, xEnc);
+			XmlTextWriter xWrite = null;
 
 			try 
 			{
+				// A file that can't be created is reported below, like a failed write.
+				xWrite = new XmlTextWriter(Filename, xEnc);
 				xWrite.Formatting = Formatting.Indented;
 			
 				xWrite.WriteStartDocument();

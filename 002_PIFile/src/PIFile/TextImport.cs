@@ -42,8 +42,8 @@ namespace PIFile
 
 		/// <summary>
 		/// Appends the categories and items of an exported XML file to Nodes, re-encrypting every
-		/// field with Store. Returns false after a message for malformed XML, a missing Version, or
-		/// a missing attribute or element.
+		/// field with Store. Returns false after a message for malformed XML, a missing Version, a
+		/// missing attribute or element, or a Version, Icon or Type that isn't a number in range.
 		/// </summary>
 		public bool ImportData(string Filename, DataStore Store, TreeNodesCollection Nodes)
 		{
@@ -201,6 +201,22 @@ namespace PIFile
 				return false;
 			}
 			catch (NullReferenceException)
+			{
+				AppRes Lc = new AppRes();
+
+				MessageBox.Show(Lc.GetString("BadXmlFormat"), Application.SafeTopLevelCaptionFormat,
+					MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+				return false;
+			}
+			catch (FormatException)
+			{
+				AppRes Lc = new AppRes();
+
+				MessageBox.Show(Lc.GetString("BadXmlFormat"), Application.SafeTopLevelCaptionFormat,
+					MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+				return false;
+			}
+			catch (OverflowException)
 			{
 				AppRes Lc = new AppRes();
 
