@@ -1,7 +1,6 @@
 #region Using directives
 
 using System;
-using System.Runtime.InteropServices;
 using System.Text;
 using Microsoft.Win32;
 
@@ -42,12 +41,10 @@ namespace PIFile
 
 		public bool HidePassword
 		{
-			[return : MarshalAs(UnmanagedType.U1)]
 			get
 			{
 				return this.mHidePassword;
 			}
-			[param : MarshalAs(UnmanagedType.U1)]
 			set
 			{
 				this.mHidePassword = value;
@@ -68,12 +65,10 @@ namespace PIFile
 
 		public bool TimedLock
 		{
-			[return : MarshalAs(UnmanagedType.U1)]
 			get
 			{
 				return this.mTimedLock;
 			}
-			[param : MarshalAs(UnmanagedType.U1)]
 			set
 			{
 				this.mTimedLock = value;
@@ -100,8 +95,7 @@ namespace PIFile
 		{
 			string result;
 			RegistryKey key;
-			RegistryKey LreKey21;
-			string[] LStrArray61;
+			RegistryKey PartnersKey;
 
 
 			result = null;
@@ -109,18 +103,17 @@ namespace PIFile
 			{
 				StringBuilder b = new StringBuilder("Software\\Microsoft\\Windows CE Services");
 				key = Registry.CurrentUser.CreateSubKey(b.ToString());
-				string LsName = Convert.ToString(key.GetValue("Last Device"));
+				string DeviceName = Convert.ToString(key.GetValue("Last Device"));
 				key.Close();
-				if (LsName.Length == 0)
+				if (DeviceName.Length == 0)
 				{
-					LreKey21 = Registry.CurrentUser.CreateSubKey("Software\\Microsoft\\Windows CE Services\\Partners");
-					LStrArray61 = LreKey21.GetSubKeyNames();
+					PartnersKey = Registry.CurrentUser.CreateSubKey("Software\\Microsoft\\Windows CE Services\\Partners");
 					// When "Last Device" is empty, the first partner subkey is taken; if there are
 					// none this throws and the method returns null.
-					LsName = LStrArray61[0];
-					LreKey21.Close();
+					DeviceName = PartnersKey.GetSubKeyNames()[0];
+					PartnersKey.Close();
 				}
-				b.AppendFormat("\\Partners\\{0}\\Services\\Synchronization", LsName);
+				b.AppendFormat("\\Partners\\{0}\\Services\\Synchronization", DeviceName);
 				key = Registry.CurrentUser.CreateSubKey(b.ToString());
 				result = Convert.ToString(key.GetValue("Briefcase Path"));
 				key.Close();
@@ -136,72 +129,53 @@ namespace PIFile
 
 		public void Load()
 		{
-			RegistryKey LreKey2;
-			int iTmp;
+			RegistryKey Key;
 
 
-			LreKey2 = Registry.CurrentUser.CreateSubKey("Software\\PIFile");
+			Key = Registry.CurrentUser.CreateSubKey("Software\\PIFile");
 			// Only a stored value of exactly 1 counts as true, so a missing value defaults to true
 			// but "0" or any other number gives false.
-			iTmp = (Convert.ToInt32(LreKey2.GetValue("HidePwd", 1)) == 1) ? 1 : 0;
-			mHidePassword = (iTmp != 0);
-			iTmp = (Convert.ToInt32(LreKey2.GetValue("TimedLock", 1)) == 1) ? 1 : 0;
-			this.mTimedLock = (iTmp != 0);
-			this.mLockTime = Convert.ToInt32(LreKey2.GetValue("LockTime", 60000));
+			mHidePassword = (Convert.ToInt32(Key.GetValue("HidePwd", 1)) == 1);
+			this.mTimedLock = (Convert.ToInt32(Key.GetValue("TimedLock", 1)) == 1);
+			this.mLockTime = Convert.ToInt32(Key.GetValue("LockTime", 60000));
 			// A missing XmlEncode value converts to 0.
-			this.mXmlEncoding = Convert.ToInt16(LreKey2.GetValue("XmlEncode"));
+			this.mXmlEncoding = Convert.ToInt16(Key.GetValue("XmlEncode"));
 			// The default file goes inside the sync folder; with no sync folder it is a bare
 			// relative name.
-			this.mDataFilename = Convert.ToString(LreKey2.GetValue("DataFile", System.IO.Path.Combine(Configs.GetSyncDir() ?? String.Empty, "PIData4.pnd")));
+			this.mDataFilename = Convert.ToString(Key.GetValue("DataFile", System.IO.Path.Combine(Configs.GetSyncDir() ?? String.Empty, "PIData4.pnd")));
 			// Window bounds keep their current values when the registry has none.
-			WinBound.X = Convert.ToInt32(LreKey2.GetValue("WinX", WinBound.X));
-			WinBound.Y = Convert.ToInt32(LreKey2.GetValue("WinY", WinBound.Y));
-			WinBound.Width = Convert.ToInt32(LreKey2.GetValue("WinWidth", WinBound.Width));
-			WinBound.Height = Convert.ToInt32(LreKey2.GetValue("WinHeight", WinBound.Height));
-			LreKey2.Close();
+			WinBound.X = Convert.ToInt32(Key.GetValue("WinX", WinBound.X));
+			WinBound.Y = Convert.ToInt32(Key.GetValue("WinY", WinBound.Y));
+			WinBound.Width = Convert.ToInt32(Key.GetValue("WinWidth", WinBound.Width));
+			WinBound.Height = Convert.ToInt32(Key.GetValue("WinHeight", WinBound.Height));
+			Key.Close();
 		}
 
 		public void Save()
 		{
-			RegistryKey LreKey2;
-			string strTmp;
-			string lsText;
+			RegistryKey Key;
 
 
-			LreKey2 = Registry.CurrentUser.CreateSubKey("Software\\PIFile");
+			Key = Registry.CurrentUser.CreateSubKey("Software\\PIFile");
 			// Booleans are saved as the strings "1" and "0", which Load converts back with
 			// Convert.ToInt32.
-			LreKey2.SetValue("XmlEncode", this.mXmlEncoding);
-			if (mHidePassword) {
-				lsText = "1";
-			}
-			else {
-				lsText = "0";
-			}
-			LreKey2.SetValue("HidePwd", lsText);
-			if (this.mTimedLock)
-			{
-				strTmp = "1";
-			}
-			else
-			{
-				strTmp = "0";
-			}
-			LreKey2.SetValue("TimedLock", strTmp);
-			LreKey2.SetValue("LockTime", this.mLockTime);
+			Key.SetValue("XmlEncode", this.mXmlEncoding);
+			Key.SetValue("HidePwd", mHidePassword ? "1" : "0");
+			Key.SetValue("TimedLock", this.mTimedLock ? "1" : "0");
+			Key.SetValue("LockTime", this.mLockTime);
 			// After ResetLocation the stored DataFile is removed, so the next Load falls back to
 			// the sync folder default.
 			if (this.mResetLocation) {
-				LreKey2.DeleteValue("DataFile", false);
+				Key.DeleteValue("DataFile", false);
 			}
 			else {
-				LreKey2.SetValue("DataFile", this.mDataFilename);
+				Key.SetValue("DataFile", this.mDataFilename);
 			}
-			LreKey2.SetValue("WinX", WinBound.X);
-			LreKey2.SetValue("WinY", WinBound.Y);
-			LreKey2.SetValue("WinWidth", WinBound.Width);
-			LreKey2.SetValue("WinHeight", WinBound.Height);
-			LreKey2.Close();
+			Key.SetValue("WinX", WinBound.X);
+			Key.SetValue("WinY", WinBound.Y);
+			Key.SetValue("WinWidth", WinBound.Width);
+			Key.SetValue("WinHeight", WinBound.Height);
+			Key.Close();
 		}
 	}
 }

@@ -58,42 +58,21 @@ namespace PIFile
 		/// field, type and icon after the description, and a file time last.
 		/// </summary>
 		public DataItem(BinaryReader Reader, int iVersion) {
-			DateTime LDtDate;
-			short ls1;
-			short ls2;
-			short ls3;
-			short ls5;
-			short ls6;
-			short ls7;
-			short ls8;
-			short ls9;
-			short ls10;
-
-			ls1 = Reader.ReadInt16();
 			// A short read at end of stream returns fewer bytes instead of throwing, so a
 			// truncated file gives shorter fields.
-			mDescription = Reader.ReadBytes(ls1);
+			mDescription = Reader.ReadBytes(Reader.ReadInt16());
 			mType = Reader.ReadInt16();
 			mInfoIcon = Reader.ReadInt16();
-			ls10 = Reader.ReadInt16();
-			mInfo1 = Reader.ReadBytes(ls10);
-			ls2 = Reader.ReadInt16();
-			mInfo2 = Reader.ReadBytes(ls2);
-			ls9 = Reader.ReadInt16();
-			mInfo3 = Reader.ReadBytes(ls9);
-			ls8 = Reader.ReadInt16();
-			mInfo4 = Reader.ReadBytes(ls8);
-			ls7 = Reader.ReadInt16();
-			mInfo5 = Reader.ReadBytes(ls7);
-			ls6 = Reader.ReadInt16();
-			mInfo6 = Reader.ReadBytes(ls6);
-			ls5 = Reader.ReadInt16();
-			mInfo7 = Reader.ReadBytes(ls5);
-			ls3 = Reader.ReadInt16();
-			mInfoNote = Reader.ReadBytes(ls3);
+			mInfo1 = Reader.ReadBytes(Reader.ReadInt16());
+			mInfo2 = Reader.ReadBytes(Reader.ReadInt16());
+			mInfo3 = Reader.ReadBytes(Reader.ReadInt16());
+			mInfo4 = Reader.ReadBytes(Reader.ReadInt16());
+			mInfo5 = Reader.ReadBytes(Reader.ReadInt16());
+			mInfo6 = Reader.ReadBytes(Reader.ReadInt16());
+			mInfo7 = Reader.ReadBytes(Reader.ReadInt16());
+			mInfoNote = Reader.ReadBytes(Reader.ReadInt16());
 			// The date is stored as a Windows file time and converted to local time.
-			LDtDate = DateTime.FromFileTime(Reader.ReadInt64());
-			mModifyDate = LDtDate;
+			mModifyDate = DateTime.FromFileTime(Reader.ReadInt64());
 
 		}
 
@@ -103,8 +82,7 @@ namespace PIFile
 		/// </summary>
 		public DataItem()
 		{
-			DateTime LDtDate = DateTime.Now;
-			this.mModifyDate = LDtDate;
+			this.mModifyDate = DateTime.Now;
 
 		}
 
@@ -297,8 +275,7 @@ namespace PIFile
 			result.mInfo6 = (byte[]) this.mInfo6.Clone();
 			result.mInfo7 = (byte[]) this.mInfo7.Clone();
 			result.mInfoNote = (byte[]) this.mInfoNote.Clone();
-			DateTime LDt = DateTime.Now;
-			result.mModifyDate = LDt;
+			result.mModifyDate = DateTime.Now;
 			return result;
 
 		}
