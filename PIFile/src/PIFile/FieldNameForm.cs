@@ -292,12 +292,10 @@ namespace PIFile
 		{
 			if (!bInitialLoad)
             {
-                int tmpI = iCurType;
-                SaveType(tmpI.ToString());
+                SaveType(iCurType.ToString());
             }
 
-            int tmpI2 = TypeBox.SelectedIndex;
-            LoadType(tmpI2.ToString());
+            LoadType(TypeBox.SelectedIndex.ToString());
             iCurType = TypeBox.SelectedIndex;
 		}
 
@@ -316,8 +314,7 @@ namespace PIFile
 		/// </summary>
 		private void CloseBtn_Click(object sender, System.EventArgs e)
 		{
-            int tmpI = TypeBox.SelectedIndex;
-            SaveType(tmpI.ToString());
+            SaveType(TypeBox.SelectedIndex.ToString());
 		}
 
 		/// <summary>
@@ -325,8 +322,7 @@ namespace PIFile
 		/// </summary>
 		private void DefaultBtn_Click(object sender, System.EventArgs e)
 		{
-            int tmpI = TypeBox.SelectedIndex;
-            LoadType(tmpI.ToString(), true);
+            LoadType(TypeBox.SelectedIndex.ToString(), true);
 		}
 
         private void FieldNameForm_Load(object sender, EventArgs e)

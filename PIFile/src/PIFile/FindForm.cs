@@ -176,14 +176,7 @@ namespace PIFile
 
 		private void FindItems()
 		{
-			// Cast below: 0 is StringComparison.CurrentCulture and 1 is CurrentCultureIgnoreCase.
-			int iWhat;
-			if (MatchCase.Checked)
-				iWhat = 0;
-			else
-				iWhat = 1;
-
-			StringComparison dWhat = (StringComparison)iWhat;
+			StringComparison dWhat = MatchCase.Checked ? StringComparison.CurrentCulture : StringComparison.CurrentCultureIgnoreCase;
 
 			foreach (Infragistics.Win.UltraWinTree.UltraTreeNode LNode in Items)
 			{
@@ -214,13 +207,7 @@ namespace PIFile
         /// </summary>
         private bool FindItem(DataItem AItem)
         {
-            int iWhat;
-            if (MatchCase.Checked)
-                iWhat = 0;
-            else
-                iWhat = 1;
-
-            StringComparison dWhat = (StringComparison)iWhat;
+            StringComparison dWhat = MatchCase.Checked ? StringComparison.CurrentCulture : StringComparison.CurrentCultureIgnoreCase;
 
             if (Store.DecryptString(AItem.Info1, DataItem.InfoLen).IndexOf(FindBox.Text, dWhat) != -1)
                 return true;
