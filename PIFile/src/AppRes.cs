@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using System.Resources;
-using System.Runtime.InteropServices;
 
 internal class AppRes : IDisposable
 {
@@ -24,7 +23,7 @@ internal class AppRes : IDisposable
 		return ResMgr.GetString(Name);
 	}
 
-	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+	protected virtual void Dispose(bool disposing)
 	{
 		if (disposing)
 		{

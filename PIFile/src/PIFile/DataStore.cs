@@ -200,28 +200,14 @@ namespace PIFile
 		{
 			short iLen;
 			int c;
-			string sRunDir;
+			string sRunDir = null;
 			string sOldFile = null;
 			BinaryWriter DataWriter = null;
-			NodeEnumerator Enum1 = null;
-			UltraTreeNode DataNode = null;
 			byte[] ArrStrBuffer = null;
-			UltraTreeNode Scratch = null;
 			DataItem DI = null;
 			List<string> FieldNames = null;
-			string sField = null;
 			byte[] Padded = null;
 			IOException IOE = null;
-
-			sRunDir = null;
-			ArrStrBuffer = null;
-			Enum1 = null;
-			Scratch = null;
-			DI = null;
-			FieldNames = null;
-			sField = null;
-			Padded = null;
-			IOE = null;
 
 			// If no file was loaded or created, nothing is written, so a refused or failed load
 			// cannot overwrite the data file.
@@ -259,39 +245,27 @@ namespace PIFile
 
 				int iNum = Nodes.Count;
 				DataWriter.Write( iNum );
-NodeEnumerator Enum0 = Nodes.GetEnumerator();
-try
-{
-				while ( Enum0.MoveNext() )
+				foreach ( UltraTreeNode CatNode in Nodes )
 				{
-					Scratch = Enum0.Current;
-					ArrStrBuffer = CryptObj.EncryptString( Scratch.Text, DataItem.DescLen );
+					ArrStrBuffer = CryptObj.EncryptString( CatNode.Text, DataItem.DescLen );
 					// The length is written as Int16 because Load reads it back with ReadInt16.
 					iLen = (short)ArrStrBuffer.Length;
 					DataWriter.Write( iLen );
 					DataWriter.Write( ArrStrBuffer );
 					// The node's image is stored as its icon index.
-					short iPic = Convert.ToInt16( Scratch.Override.NodeAppearance.Image );
+					short iPic = Convert.ToInt16( CatNode.Override.NodeAppearance.Image );
 					DataWriter.Write( iPic );
 
-					iNum = Scratch.Nodes.Count;
+					iNum = CatNode.Nodes.Count;
 					DataWriter.Write( iNum );
 
-					Enum1 = Scratch.Nodes.GetEnumerator();
-try
-{
-					while ( Enum1.MoveNext() )
+					foreach ( UltraTreeNode DataNode in CatNode.Nodes )
 					{
-						DataNode = Enum1.Current;
 						// Every item node's Tag must hold a DataItem.
 						DI = (DataItem)DataNode.Tag;
 						DI.Store( DataWriter );
 					}
-}
-finally { IDisposable TEMP = Enum1 as IDisposable; if (TEMP != null) TEMP.Dispose(); }
 				}
-}
-finally { IDisposable TEMP = Enum0 as IDisposable; if (TEMP != null) TEMP.Dispose(); }
 
 				// This relies on keys "0" to Count-1, as built by Load or InitNewFile.
 				for ( c = 0; c < FieldDescs.Count; c++ )

@@ -33,7 +33,7 @@ namespace PIFile
 		/// <summary>
 		/// DefAction is not stored, and Pwd is left unset here.
 		/// </summary>
-		public CheckPasswordEventArgs([MarshalAs(UnmanagedType.U1)] bool DefAction, byte[] Pwd, int iVer) : base()
+		public CheckPasswordEventArgs(bool DefAction, byte[] Pwd, int iVer) : base()
 		{
 			CheckPassed = false;
 			Version = iVer;

@@ -3,7 +3,6 @@ using System.Data;
 using System.Text;
 using System.Security.Cryptography;
 using System.Runtime.CompilerServices;
-using System.Runtime.InteropServices;
 
 namespace PIFile
 {
@@ -92,7 +91,7 @@ namespace PIFile
 			}
 		}
 		#region IDisposable Members
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)]bool disposing)
+		protected virtual void Dispose(bool disposing)
 		{
 			if (disposing)
 			{
