@@ -200,23 +200,7 @@ namespace PIFile
 					MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 				return false;
 			}
-			catch (NullReferenceException)
-			{
-				AppRes Lc = new AppRes();
-
-				MessageBox.Show(Lc.GetString("BadXmlFormat"), Application.SafeTopLevelCaptionFormat,
-					MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-				return false;
-			}
-			catch (FormatException)
-			{
-				AppRes Lc = new AppRes();
-
-				MessageBox.Show(Lc.GetString("BadXmlFormat"), Application.SafeTopLevelCaptionFormat,
-					MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-				return false;
-			}
-			catch (OverflowException)
+			catch (Exception ex) when (ex is NullReferenceException || ex is FormatException || ex is OverflowException)
 			{
 				AppRes Lc = new AppRes();
 
